@@ -51,10 +51,10 @@ namespace Welririx.Contract
                 DBOperativeCollection expDateOperativeColl = new DBOperativeCollection();
                 effDateOperativeColl.Add(new IDOperativeByCommonID("Contract", "ServiceContract.EffectiveDate", ComparisonOperator.IsNull, "null"));
                 effDateOperativeColl.Add(new IDOperativeByCommonID("Contract", "ServiceContract.EffectiveDate", ComparisonOperator.LessThanEqualTo, ServerApplication.GetDateToday()));
-                wheres.Add(new IDOpNestCollection(effDateOperativeColl, Concatinator.And, Concatinator.None));
+                wheres.Add(new IDOpNestCollection(effDateOperativeColl, Concatinator.Or, Concatinator.None));
                 expDateOperativeColl.Add(new IDOperativeByCommonID("Contract", "ServiceContract.ExpireDate", ComparisonOperator.IsNull, "null"));
                 expDateOperativeColl.Add(new IDOperativeByCommonID("Contract", "ServiceContract.ExpireDate", ComparisonOperator.GreaterThanEqualTo, ServerApplication.GetDateToday()));
-                wheres.Add(new IDOpNestCollection(expDateOperativeColl, Concatinator.And, Concatinator.None));
+                wheres.Add(new IDOpNestCollection(expDateOperativeColl, Concatinator.Or, Concatinator.None));
             }
             result = base.PerformSearch(wheres, substitute);
             return result;

@@ -239,7 +239,7 @@ namespace Welririx.UI.Web
         public static string FieldOf(Control control)
         {
             PropertyInfo property = control.GetType().GetProperty("Field");
-            return property == null ? null : property.GetValue(control, null) as string;
+            return property == null || control is GridColumn ? null : property.GetValue(control, null) as string;
         }
 
         public static object GetControlValue(Control control)
