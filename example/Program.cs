@@ -13,6 +13,8 @@ namespace Welririx.Contract.Example
     {
         public static int Main(string[] args)
         {
+            Console.InputEncoding = new UTF8Encoding(false);
+            Console.OutputEncoding = new UTF8Encoding(false);
             PortalClient client = new PortalClient(new User("demo", 10678));
             string line;
             while ((line = Console.ReadLine()) != null)

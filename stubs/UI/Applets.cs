@@ -439,7 +439,7 @@ namespace Welririx.UI.Web
         public void UpdateGridStates()
         {
             if (Session.View != null)
-                Binder.ToControls(Session.View.Root, CompList);
+                Binder.ToControls(Session.View.Root, CompList, true);
         }
 
         public virtual Result InfoNextButtonClicked(object val, bool windowClosed)
@@ -469,7 +469,9 @@ namespace Welririx.UI.Web
                 return Result.Success;
             component.Key = found;
             Session.InfoKey = found;
-            return component.LoadByKey();
+            Result result = component.LoadByKey();
+            UpdateGridStates();
+            return result;
         }
     }
 }

@@ -148,8 +148,12 @@ namespace Welririx.UI.Web.Controls
         }
 
         /// <summary>Fills the rows from the components: the key and each column's bound property value.</summary>
+        internal bool Filled { get; private set; }
+
         public void Fill(IEnumerable components)
         {
+            Filled = true;
+            m_State.MustRefresh = false;
             m_Rows = new List<GridRow>();
             foreach (object component in components)
             {

@@ -161,6 +161,7 @@ namespace Welririx.UI.Web
                     if (!row.Cells.ContainsKey(column))
                         throw new InvalidOperationException(id + " has no column " + column);
                 grid.State.UpdatedRows.Add(updated);
+                grid.Rows[grid.Rows.IndexOf(row)] = updated;
                 return grid.UpdateCommand;
             });
         }
@@ -170,6 +171,7 @@ namespace Welririx.UI.Web
             return GridRequest(id, key, (grid, row) =>
             {
                 grid.State.DeletedKeys.Add(row.Key);
+                grid.Rows.Remove(row);
                 return grid.DeleteCommand;
             });
         }
@@ -237,7 +239,9 @@ namespace Welririx.UI.Web
                 return "no window is open";
             StringBuilder text = new StringBuilder();
             text.AppendLine("window " + view.Name + " (" + view.Session.AppletType.Name + ")");
-            foreach (Control control in ControlFinder.All(view.Root))
+            HashSet<Control> hidden = new HashSet<Control>(ControlFinder.All(view.Root).OfType<TabPage>()
+                .Where(p => ((TabControl)p.Parent).SelectedPage != p.ID).SelectMany(p => ControlFinder.All(p)));
+            foreach (Control control in ControlFinder.All(view.Root).Where(c => !hidden.Contains(c)))
             {
                 if (control is EditBox || control is Controls.CheckBox || control is Controls.Label || control is RadioButtonArray)
                     text.AppendLine("  " + control.ID + ": " + Converter.ToDisplay(Binder.GetControlValue(control))
@@ -317,7 +321,7 @@ namespace Welririx.UI.Web
                         continue;
                     m_Touched[session].DoSaveStateSettings();
                     if (session.View != null)
-                        Binder.ToControls(session.View.Root, session.CompList);
+                        Binder.ToControls(session.View.Root, session.CompList, false);
                     continue;
                 }
                 if (m_Commands.Count == 0)

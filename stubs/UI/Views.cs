@@ -294,8 +294,9 @@ namespace Welririx.UI.Web
             return invalid;
         }
 
-        /// <summary>Components back to the controls: values shown, grids filled.</summary>
-        public static void ToControls(Control root, ComponentList list)
+        /// <summary>Components back to the controls: values shown; a grid is filled when it is new, when it is
+        /// refreshed or when all grids are, else it keeps the rows that the client has.</summary>
+        public static void ToControls(Control root, ComponentList list, bool refreshGrids)
         {
             foreach (Control control in All(root))
             {
@@ -305,7 +306,11 @@ namespace Welririx.UI.Web
                     continue;
                 object value = rest == null ? component : GetPath(component, rest);
                 if (control is Grid)
-                    ((Grid)control).Fill((IEnumerable)value);
+                {
+                    Grid grid = (Grid)control;
+                    if (refreshGrids || !grid.Filled || grid.State.MustRefresh)
+                        grid.Fill((IEnumerable)value);
+                }
                 else
                     SetControlValue(control, value);
             }

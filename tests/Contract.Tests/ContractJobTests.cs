@@ -52,7 +52,7 @@ namespace Welririx.Contract.Tests
             Assert.Equal("Contract JOB1-A", saved.ContractDescription);
             Assert.Equal(new DateTime(2026, 1, 1), saved.EffectiveDate);
             Assert.Equal("window closed: CreateContract.aspx", output[0]);
-            Assert.Contains("ContractInfoViewer.aspx", output[1]);
+            Assert.Equal("window opened: ContractInfoViewer.aspx", output[1]);
         }
 
         [Fact]
