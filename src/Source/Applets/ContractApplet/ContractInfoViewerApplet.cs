@@ -386,7 +386,7 @@ namespace Welririx.Contract
                         string UpdRatesStr = "UpdRates";
                         LoadLocalString(ref UpdRatesStr, UpdRatesStr);
                         MenuCommand mnuCmdMulti = new MenuCommand(UpdRatesStr, "OnUpdateRates");
-                        mnuCmdMulti.ServerRuleParameter = "Root_MultipleRates";
+                        mnuCmdMulti.ServerRuleParameter = "Root¿MultipleRates";
                         trRates.RootNode.ContextMenu.Add(mnuCmdMulti);
 
 

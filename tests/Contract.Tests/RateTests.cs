@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Welririx.UI.Web;
+using Xunit;
+
+namespace Welririx.Contract.Tests
+{
+    public class RateTests
+    {
+        /// <summary>A contract with line item A/1/R (rates 10 to 50) and a contractor, its viewer on the Rates tab.</summary>
+        private static PortalClient RatesTab(string id, string contractor)
+        {
+            PortalClient client = ContractViewerTests.ContractWithLineItem(id, "A", "1", "R");
+            client.Record("Welririx.Resources.ContactIdentity", new Dictionary<string, string> { { "ContractorId", contractor }, { "IsContractor", "Y" }, { "LastName", "Last " + contractor } });
+            client.Tab("tpContract", "tpgRates");
+            return client;
+        }
+
+        private static List<string> AddRate(PortalClient client, string contractor, string rate, string qtyFrom, string qtyTo, string button)
+        {
+            client.Menu("trRates", "Root", "Add Rates");
+            client.Set("id", contractor);
+            client.Set("ebSection", "A");
+            client.Set("ebSubsection", "1");
+            client.Set("ebReference", "R");
+            client.Set("ebRate", rate);
+            client.Set("ebUOM", "HR");
+            client.Set("ebQtyFrom", qtyFrom);
+            client.Set("ebQtyTo", qtyTo);
+            return client.Click(button);
+        }
+
+        private static ServiceContractRate[] Rates(string contractId)
+        {
+            ServiceContractRateCollection rates = new ServiceContractRateCollection();
+            rates.Contract = ContractJobTests.Load(contractId).ContractKey;
+            rates.Load();
+            return rates.Cast<ServiceContractRate>().ToArray();
+        }
+
+        [Fact]
+        public void RatesTreeDetailAndNextPrevious()
+        {
+            PortalClient client = RatesTab("JOB8-A", "JOB8-C");
+            AddRate(client, "JOB8-C", "20", "0", "100", "btnSaveClose");
+            int key = Rates("JOB8-A")[0].RateKey;
+            ContractJobTests.CreateContract(ContractJobTests.NewClient(), "JOB8-B", "", "");
+
+            string tree = client.Show().Replace("\r", "");
+            Assert.Contains("    Root \"JOB8-A\" [Add Rates, Update Rates]\n      Cont¿JOB8-C \"JOB8-C\" [Add Rates, Update Rates]\n        Sect¿A¿JOB8-C \"A\"", tree);
+            Assert.Contains("            Ref¿R¿1¿A¿JOB8-C \"R\" [Add Rates, Update Rates]\n              Rates¿" + key + " \"20 / HR\" [Update Rates, Delete Rates]", tree);
+
+            client.Select("trRates", "Rates¿" + key);
+            Assert.Contains("ebRate: 20", client.Show());
+            Assert.Contains("ebUOM: HR", client.Show());
+
+            client.Click("btnNext");
+            Assert.Contains("ebContractID: JOB8-B", client.Show());
+            Assert.Contains("Root \"JOB8-B\"", client.Show());
+            client.Click("btnPrevious");
+            Assert.Contains("ebContractID: JOB8-A", client.Show());
+            Assert.Contains("Rates¿" + key + " \"20 / HR\"", client.Show());
+        }
+
+        [Fact]
+        public void AddARateWithTheLookUpAndThePopup()
+        {
+            PortalClient client = RatesTab("JOB9-ADD", "JOB9-C");
+            client.Menu("trRates", "Root", "Add Rates");
+            client.Set("id", "JOB9-C");
+            Resources.ContactIdentity contractor = new Resources.ContactIdentity { ContractorId = "JOB9-C" };
+            contractor.LoadByContractorId();
+            Assert.Equal(new[] { "ContractorLookupApplet closed, values handed back: " + contractor.IdentityKey }, client.Click("button2"));
+            Assert.Contains("lastName: Last JOB9-C", client.Show());
+
+            client.Click("button3");
+            int item = ContractViewerTests.LineItems("JOB9-ADD")[0].ContractLineItemKey;
+            Assert.Equal(new[] { "message: A valid Contract Line Item has not been selected. [OK]" }, SelectInPopup(client, "Sect_0_A"));
+            client.Answer("OK");
+            string node = "Ref_" + item + "_0_A_0_0_A_1_R";
+            Assert.Equal(new[] { "window closed: ContractLineItemPopup.aspx, values handed back: " + item }, SelectInPopup(client, node));
+            Assert.Contains("ebDesc: Item A", client.Show());
+
+            client.Set("ebRate", "20");
+            Assert.Equal(new[] { "message: The rate has been saved. [OK]" }, client.Click("button1"));
+            ServiceContractRate rate = Rates("JOB9-ADD").Single();
+            Assert.Equal(item, rate.ContractLineItem.ContractLineItemKey);
+            Assert.Equal("JOB9-C", rate.ContractorContact.ContractorId);
+            Assert.Equal(20, rate.Rate);
+        }
+
+        private static List<string> SelectInPopup(PortalClient client, string node)
+        {
+            client.Select("trSection", node);
+            return client.Click("btnSelect");
+        }
+
+        [Fact]
+        public void AddRateRefusals()
+        {
+            PortalClient client = RatesTab("JOB9-REF", "JOB9-RC");
+            AddRate(client, "JOB9-RC", "20", "0", "100", "btnSaveClose");
+            Assert.Equal(new[] { "validation id: No contractor has this ID." }, AddRate(client, "JOB9-NONE", "20", "200", "300", "button1"));
+            client.Close();
+            Assert.Equal(new[] { "validation ebQtyFrom: A rate of this contractor and line item already covers these quantities and dates." }, AddRate(client, "JOB9-RC", "20", "50", "300", "button1"));
+            client.Close();
+            Assert.Equal(new[] { "message: The rate lies outside the line item's minimum and maximum rate or its dates. [OK]" }, AddRate(client, "JOB9-RC", "60", "200", "300", "button1"));
+            client.Answer("OK");
+            client.Set("ebRate", "30");
+            Assert.Equal(new[] { "message: The rate has been saved. [OK]" }, client.Click("button1"));
+            Assert.Equal(2, Rates("JOB9-REF").Length);
+        }
+
+        [Fact]
+        public void UpdateOneRate()
+        {
+            PortalClient client = RatesTab("JOB10-UPD", "JOB10-C");
+            AddRate(client, "JOB10-C", "20", "0", "100", "btnSaveClose");
+            int key = Rates("JOB10-UPD")[0].RateKey;
+
+            client.Menu("trRates", "Rates¿" + key, "Update Rates");
+            Assert.DoesNotContain("btnSaveClose", client.Show());
+            client.Set("ebRate", "35");
+            Assert.Equal(new[] { "window closed: ContractRates.aspx", "tree trRates: node Rates¿" + key + " is now \"35 / HR\"" }, client.Click("button1"));
+            Assert.Equal(35, Rates("JOB10-UPD")[0].Rate);
+            Assert.Contains("ebRate: 35", client.Show());
+        }
+
+        [Fact]
+        public void UpdateRatesInBulk()
+        {
+            PortalClient client = RatesTab("JOB11-BULK", "JOB11-C");
+            AddRate(client, "JOB11-C", "20", "0", "100", "btnSaveClose");
+            AddRate(client, "JOB11-C", "30", "200", "300", "btnSaveClose");
+            int[] keys = Rates("JOB11-BULK").Select(r => r.RateKey).ToArray();
+
+            client.Menu("trRates", "Root", "Update Rates");
+            Assert.Equal(2, client.Show().Split('\n').Count(l => l.StartsWith("    ")));
+            Assert.Empty(client.Update("gdLineItems", keys[0].ToString(), new Dictionary<string, string> { { "gcRate", "25" }, { "gcExpire", "2030-01-01" } }));
+            Assert.Equal(new[] { "validation gdLineItems!gcRate: The rate lies outside the line item's minimum and maximum rate or its dates." },
+                client.Update("gdLineItems", keys[1].ToString(), new Dictionary<string, string> { { "gcRate", "500" } }));
+            Assert.Equal(new[] { "validation gdLineItems!gcRate: A rate of this contractor and line item already covers these quantities and dates." },
+                client.Update("gdLineItems", keys[1].ToString(), new Dictionary<string, string> { { "gcMinQty", "50" } }));
+            ServiceContractRate[] rates = Rates("JOB11-BULK");
+            Assert.Equal(new decimal[] { 25, 30 }, rates.Select(r => r.Rate));
+            Assert.Equal(new DateTime(2030, 1, 1), rates[0].ExpireDate);
+
+            client.Delete("gdLineItems", keys[1].ToString());
+            Assert.Single(Rates("JOB11-BULK"));
+            Assert.Equal(1, client.Show().Split('\n').Count(l => l.StartsWith("    ")));
+        }
+
+        [Fact]
+        public void DeleteARateUnlessACostUsesIt()
+        {
+            PortalClient client = RatesTab("JOB12-DEL", "JOB12-C");
+            AddRate(client, "JOB12-C", "20", "0", "100", "btnSaveClose");
+            AddRate(client, "JOB12-C", "30", "200", "300", "btnSaveClose");
+            int[] keys = Rates("JOB12-DEL").Select(r => r.RateKey).ToArray();
+            client.Record("Welririx.WorkManagement.GroupProjectContractorCost", new Dictionary<string, string> { { "ContractRate.RateKey", keys[0].ToString() } });
+
+            Assert.Equal(new[] { "message: This rate cannot be deleted while a cost uses it. [OK]" }, client.Menu("trRates", "Rates¿" + keys[0], "Delete Rates"));
+            client.Answer("OK");
+            Assert.Equal(new[] { "message: Delete this rate? [Yes/No]" }, client.Menu("trRates", "Rates¿" + keys[1], "Delete Rates"));
+            client.Answer("Yes");
+            Assert.Equal(new[] { keys[0] }, Rates("JOB12-DEL").Select(r => r.RateKey));
+            Assert.DoesNotContain("Rates¿" + keys[1], client.Show());
+        }
+    }
+}
