@@ -26,7 +26,6 @@ namespace Welririx.Core.Business
 
     public abstract class BusinessComponent : IBusinessComponent
     {
-        private readonly Dictionary<string, BusinessComponent> m_References = new Dictionary<string, BusinessComponent>();
         private readonly Dictionary<string, BusinessCollection> m_Collections = new Dictionary<string, BusinessCollection>();
         private readonly Dictionary<string, object> m_Owned = new Dictionary<string, object>();
 
@@ -46,13 +45,7 @@ namespace Welririx.Core.Business
 
         protected T Reference<T>(string name) where T : BusinessComponent, new()
         {
-            BusinessComponent reference;
-            if (!m_References.TryGetValue(name, out reference))
-            {
-                reference = new T();
-                m_References[name] = reference;
-            }
-            return (T)reference;
+            return Owned<T>(name);
         }
 
         protected T Owned<T>(string name) where T : class, new()

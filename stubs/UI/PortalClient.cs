@@ -501,7 +501,7 @@ namespace Welririx.UI.Web
             AppletSession session = applet.Session;
             if (session.View != null)
                 m_Windows.Remove(session.View);
-            session.View = new View(Path.GetFileName(url), page, session, modal, title);
+            session.View = new View(Path.GetFileName(url), page, session);
             m_Windows.Add(session.View);
             Report((modal ? "modal window opened: " : "window opened: ") + session.View.Name + (string.IsNullOrEmpty(title) ? "" : " \"" + title + "\""));
 

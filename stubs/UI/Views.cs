@@ -20,20 +20,16 @@ namespace Welririx.UI.Web
     /// <summary>An open window: the page and the applet session it belongs to.</summary>
     public class View
     {
-        internal View(string name, Controls.Page page, AppletSession session, bool modal, string title)
+        internal View(string name, Controls.Page page, AppletSession session)
         {
             Name = name;
             Root = page;
             Session = session;
-            Modal = modal;
-            Title = title;
         }
 
         public string Name { get; private set; }
         public Controls.Page Root { get; private set; }
         public AppletSession Session { get; private set; }
-        public bool Modal { get; private set; }
-        public string Title { get; private set; }
     }
 
     public class ViewException : Exception
