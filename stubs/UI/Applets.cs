@@ -301,7 +301,7 @@ namespace Welririx.UI.Web
 
         #region Controls
 
-        private Control Root
+        internal Control Root
         {
             get { return m_Session.View == null ? null : m_Session.View.Root; }
         }

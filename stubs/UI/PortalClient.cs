@@ -139,9 +139,7 @@ namespace Welririx.UI.Web
                 TabControl tabs = Find<TabControl>(view, id);
                 if (!(ControlFinder.Find(tabs, page) is TabPage))
                     throw new InvalidOperationException(id + " has no tab page " + page);
-                VisualApplet applet = Instance(view.Session);
-                view.Session.Invalid = Binder.ToComponents(view.Root, view.Session.CompList);
-                return SelectTab(applet, tabs, page);
+                return SelectTab(BeginEvent(view), tabs, page);
             });
         }
 
@@ -409,12 +407,17 @@ namespace Welririx.UI.Web
             return applet;
         }
 
-        /// <summary>Before an event the control values go into the components; then the applet's method runs.</summary>
-        private Result Fire(View view, string command, params object[] args)
+        /// <summary>Before an event the control values go into the components.</summary>
+        private VisualApplet BeginEvent(View view)
         {
             VisualApplet applet = Instance(view.Session);
             view.Session.Invalid = Binder.ToComponents(view.Root, view.Session.CompList);
-            return Invoke(applet, command, args);
+            return applet;
+        }
+
+        private Result Fire(View view, string command, params object[] args)
+        {
+            return Invoke(BeginEvent(view), command, args);
         }
 
         private static bool Converts(object[] args, ParameterInfo[] parameters, out object[] converted)

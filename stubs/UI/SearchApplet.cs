@@ -26,11 +26,6 @@ namespace Welririx.Search
             return modal ? OpenModalWindow(url, 0, 0, null) : OpenWindow(url, 0, 0);
         }
 
-        private Control Root
-        {
-            get { return Session.View == null ? null : Session.View.Root; }
-        }
-
         private Grid ResultGrid
         {
             get
