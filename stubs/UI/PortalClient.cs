@@ -205,10 +205,10 @@ namespace Welririx.UI.Web
             });
         }
 
-        /// <summary>The user closes the window: the applet is closed and calls nothing back.</summary>
+        /// <summary>The user closes the window: the applet ends and returns to its opener with no values.</summary>
         public List<string> Close()
         {
-            return Request(() => CloseSession(Window().Session, null, false));
+            return Request(() => CloseSession(Window().Session, null, true));
         }
 
         /// <summary>A record that another module writes: a contractor, a cost.</summary>

@@ -84,6 +84,10 @@ namespace Welririx.Contract.Tests
             client.Click("btnAddLineItem");
             client.Set("ebSection", "B");
             Assert.Equal(new[] { "message: The line item has been saved. [OK]" }, client.Click("button1"));
+            client.Answer("OK");
+            Assert.Equal(new[] { "window closed: ContractLineItem.aspx" }, client.Close());
+            Assert.Contains(" | B |  |  |", client.Show());
+            client.Click("btnAddLineItem");
             client.Set("ebSection", "C");
             Assert.Equal(new[] { "window closed: ContractLineItem.aspx" }, client.Click("btnSaveClose"));
             Assert.Equal(new[] { "A", "B", "C" }, LineItems("JOB6-ADD").Select(i => i.Section));

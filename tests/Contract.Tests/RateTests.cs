@@ -149,6 +149,9 @@ namespace Welririx.Contract.Tests
             client.Delete("gdLineItems", keys[1].ToString());
             Assert.Single(Rates("JOB11-BULK"));
             Assert.Equal(1, client.Show().Split('\n').Count(l => l.StartsWith("    ")));
+            Assert.Equal("window closed: MultipleContractRates.aspx", client.Close()[0]);
+            Assert.Contains("Rates¿" + keys[0] + " \"25 / HR\"", client.Show());
+            Assert.DoesNotContain("Rates¿" + keys[1], client.Show());
         }
 
         [Fact]
