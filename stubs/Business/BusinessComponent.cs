@@ -212,7 +212,7 @@ namespace Welririx.Core.Business
             return ProcessCollections(false);
         }
 
-        public Result Delete()
+        public virtual Result Delete()
         {
             Result result = ProcessCollections(true);
             if (FindRow(TableName, Key) == null)

@@ -169,6 +169,11 @@ namespace Welririx.Contract.Tests
             client.Answer("Yes");
             Assert.Equal(new[] { keys[0] }, Rates("JOB12-DEL").Select(r => r.RateKey));
             Assert.DoesNotContain("Rates¿" + keys[1], client.Show());
+
+            client.Menu("trRates", "Root", "Update Rates");
+            Assert.Equal(new[] { "message: This rate cannot be deleted while a cost uses it. [OK]" }, client.Delete("gdLineItems", keys[0].ToString()));
+            Assert.Equal(new[] { keys[0] }, Rates("JOB12-DEL").Select(r => r.RateKey));
+            Assert.Contains("    " + keys[0] + " | ", client.Show());
         }
     }
 }

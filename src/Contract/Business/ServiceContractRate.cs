@@ -1,8 +1,11 @@
 using System;
+using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
+using Welririx.CRM;
 using Welririx.Resources;
+using Welririx.WorkManagement;
 
 namespace Welririx.Contract
 {
@@ -87,6 +90,21 @@ namespace Welririx.Contract
         public Result UpdateRate()
         {
             return Update();
+        }
+
+        public override Result Delete()
+        {
+            ContractorCostCollection costs = new ContractorCostCollection();
+            GroupProjectContractorCostCollection gpCosts = new GroupProjectContractorCostCollection();
+            ContractorInspectionCostCollection insCosts = new ContractorInspectionCostCollection();
+            costs.Load();
+            gpCosts.Load();
+            insCosts.Load();
+            if (costs.Cast<IContractorCost>().Any(c => c.ContractRate.RateKey == RateKey)
+                || gpCosts.Cast<IGroupProjectContractorCost>().Any(c => c.ContractRate.RateKey == RateKey)
+                || insCosts.Cast<IContractorInspectionCost>().Any(c => c.ContractRate.RateKey == RateKey))
+                return new Result(2044011L, ResultSeverity.Exception, "This rate cannot be deleted while a cost uses it.");
+            return base.Delete();
         }
     }
 
