@@ -74,7 +74,7 @@ namespace Welririx.Contract
 
             this.SaveStateValue(SV_Deleted, 0);
 
-            base.InitialLoad();
+            result += base.InitialLoad();
             return result;
         }
         
@@ -134,12 +134,12 @@ namespace Welririx.Contract
 
                 }
 
-                if (loadChildren)    
+                if (loadChildren && result.IsSuccess)    
                 {
                     result += LoadLocalString(ref displayIssue, displayIssue);
                     result += OpenMessageBox(displayIssue, new EventDelegate(this.onReturnFromDeleteSC), CmdShowMessageBox.MessageBoxButton.YesNo);
                 }
-                else
+                else if (result.IsSuccess)
                 {
                     displayIssue = "ExpireContractInstead";
 
@@ -165,8 +165,9 @@ namespace Welririx.Contract
             if (sResponse.Length > 0 && sResponse[0].ToString().Trim().ToUpper().Equals("YES"))
             {
                 sc.ContractKey = key;
-                sc.LoadByKey();
-                result += sc.DeleteServiceContract();
+                result += sc.LoadByKey();
+                if (result.IsSuccess && !result.IsNoDataFound)
+                    result += sc.DeleteServiceContract();
                 result += base.PerformSearch();
             }
             return result;
@@ -181,9 +182,12 @@ namespace Welririx.Contract
             if (sResponse.Length > 0 && sResponse[0].ToString().Trim().ToUpper().Equals("YES"))
             {
                 sc.ContractKey = key;
-                sc.LoadByKey();
-                sc.ExpireDate = System.DateTime.Today;
-                result += sc.UpdateServiceContract();
+                result += sc.LoadByKey();
+                if (result.IsSuccess && !result.IsNoDataFound)
+                {
+                    sc.ExpireDate = System.DateTime.Today;
+                    result += sc.UpdateServiceContract();
+                }
                 result += base.PerformSearch();
             }
             return result;

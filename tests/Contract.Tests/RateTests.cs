@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Welririx.Core;
 using Welririx.UI.Web;
 using Xunit;
 
@@ -17,7 +18,7 @@ namespace Welririx.Contract.Tests
             return client;
         }
 
-        private static List<string> AddRate(PortalClient client, string contractor, string rate, string qtyFrom, string qtyTo, string button)
+        private static List<string> AddRate(PortalClient client, string contractor, string rate, string qtyFrom, string qtyTo, string button, string effective = "", string expire = "")
         {
             client.Menu("trRates", "Root", "Add Rates");
             client.Set("id", contractor);
@@ -28,6 +29,8 @@ namespace Welririx.Contract.Tests
             client.Set("ebUOM", "HR");
             client.Set("ebQtyFrom", qtyFrom);
             client.Set("ebQtyTo", qtyTo);
+            client.Set("ebRateEff", effective);
+            client.Set("ebRateExp", expire);
             return client.Click(button);
         }
 
@@ -110,6 +113,11 @@ namespace Welririx.Contract.Tests
             client.Set("ebRate", "30");
             Assert.Equal(new[] { "message: The rate has been saved. [OK]" }, client.Click("button1"));
             Assert.Equal(2, Rates("JOB9-REF").Length);
+            client.Answer("OK");
+            client.Close();
+            AddRate(client, "JOB9-RC", "20", "400", "500", "btnSaveClose", "2027-01-01", "2027-12-31");
+            Assert.Equal(new[] { "validation ebQtyFrom: A rate of this contractor and line item already covers these quantities and dates." }, AddRate(client, "JOB9-RC", "20", "400", "500", "button1", "2026-06-01"));
+            Assert.Equal(3, Rates("JOB9-REF").Length);
         }
 
         [Fact]
@@ -145,6 +153,8 @@ namespace Welririx.Contract.Tests
             ServiceContractRate[] rates = Rates("JOB11-BULK");
             Assert.Equal(new decimal[] { 25, 30 }, rates.Select(r => r.Rate));
             Assert.Equal(new DateTime(2030, 1, 1), rates[0].ExpireDate);
+            Assert.Empty(client.Update("gdLineItems", keys[0].ToString(), new Dictionary<string, string> { { "gcExpire", "" } }));
+            Assert.Equal(NullDefault.DateTimeDefault, Rates("JOB11-BULK")[0].ExpireDate);
 
             client.Delete("gdLineItems", keys[1].ToString());
             Assert.Single(Rates("JOB11-BULK"));

@@ -97,9 +97,11 @@ namespace Welririx.Contract
             ContractorCostCollection costs = new ContractorCostCollection();
             GroupProjectContractorCostCollection gpCosts = new GroupProjectContractorCostCollection();
             ContractorInspectionCostCollection insCosts = new ContractorInspectionCostCollection();
-            costs.Load();
-            gpCosts.Load();
-            insCosts.Load();
+            Result result = costs.Load();
+            result += gpCosts.Load();
+            result += insCosts.Load();
+            if (result.HasFailed)
+                return result;
             if (costs.Cast<IContractorCost>().Any(c => c.ContractRate.RateKey == RateKey)
                 || gpCosts.Cast<IGroupProjectContractorCost>().Any(c => c.ContractRate.RateKey == RateKey)
                 || insCosts.Cast<IContractorInspectionCost>().Any(c => c.ContractRate.RateKey == RateKey))

@@ -55,7 +55,10 @@ namespace  Welririx.Contract {
 
           lResult = svcCtDup.LoadByID();
 
-          if (!lResult.IsNoDataFound) {
+          if (lResult.HasFailed) {
+            lbSave = false;
+          }
+          else if (!lResult.IsNoDataFound) {
             string lsMessage = "DuplicateID";
             LoadLocalString(ref lsMessage, lsMessage);
 

@@ -89,7 +89,7 @@ namespace Welririx.Contract
 			if (comp != null)
 			{
                 comp.ContractKey = (int)key;
-				res = comp.LoadByKey();
+				res += comp.LoadByKey();
 
 				// If no errors, open the info viewer page
 				if (res.IsSuccess)
@@ -126,7 +126,7 @@ namespace Welririx.Contract
 			Result res = Result.Success;
 			
 			res += base.InfoNextButtonClicked(val, windowClosed);
-			res = FillTab("tpContract", "tpgRates", PagePath + "/ContractViewer_Rates.ascx");
+			res += FillTab("tpContract", "tpgRates", PagePath + "/ContractViewer_Rates.ascx");
 
 			if (res.IsSuccess)
 			{
@@ -141,7 +141,7 @@ namespace Welririx.Contract
 			Result res = Result.Success;
 			
 			res += base.InfoPreviousButtonClicked(val, windowClosed);
-			res = FillTab("tpContract", "tpgRates", PagePath + "/ContractViewer_Rates.ascx");
+			res += FillTab("tpContract", "tpgRates", PagePath + "/ContractViewer_Rates.ascx");
 
 			if (res.IsSuccess)
 			{
@@ -1044,7 +1044,7 @@ namespace Welririx.Contract
 
                         if (rateKey > 1)
                         {
-                            cstCol.Load();
+                            res += cstCol.Load();
                             canDelete = true;
                             foreach (IContractorCost cost in cstCol)
                             {
@@ -1057,7 +1057,7 @@ namespace Welririx.Contract
 
                             if (canDelete)
                             {
-                                gpCstCol.Load();
+                                res += gpCstCol.Load();
                                 foreach (IGroupProjectContractorCost gpCost in gpCstCol)
                                 {
                                     if (gpCost.ContractRate.RateKey.Equals(rateKey))
@@ -1070,7 +1070,7 @@ namespace Welririx.Contract
 
                             if (canDelete)
                             {
-                                insCstCol.Load();
+                                res += insCstCol.Load();
                                 foreach (IContractorInspectionCost insCost in insCstCol)
                                 {
                                     if (insCost.ContractRate.RateKey.Equals(rateKey))
@@ -1082,7 +1082,7 @@ namespace Welririx.Contract
                             }
                         }
                         // Ask user if they want to confirm deletion of a Rate
-                        if (canDelete)
+                        if (canDelete && res.IsSuccess)
                         {
                             string tmpStr = "";
                             res += base.LoadLocalString(ref tmpStr, "ConfirmRateDelete");
@@ -1091,7 +1091,7 @@ namespace Welririx.Contract
                             this.OpenMessageBox(tmpStr, CmdShowMessageBox.MessageBoxType.ErrorYesNo, new Welririx.UI.Web.Events.EventDelegate(this.OnReturnDeleteRateConfirm), CmdShowMessageBox.MessageBoxButton.No);
 
                         }
-                        else
+                        else if (res.IsSuccess)
                         {
                             string tmpstr = "";
                             res += LoadLocalString(ref tmpstr, "CanNotDeleteRate");

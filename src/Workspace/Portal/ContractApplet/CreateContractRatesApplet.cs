@@ -309,7 +309,7 @@ namespace Welririx.Contract
 									}
 
 									//Dates entirely before the existing rate
-									if ((oRate.EffectiveDate < oThisRate.EffectiveDate) && (oRate.ExpireDate < oThisRate.EffectiveDate))
+									if ((oRate.EffectiveDate < oThisRate.EffectiveDate) && (oRate.ExpireDate < oThisRate.EffectiveDate) && !oRate.ExpireDate.Equals(NullDefault.DateTimeDefault))
 									{
 										continue;
 									}
@@ -453,8 +453,8 @@ namespace Welririx.Contract
 
 				//Set the results to the oRate
 				decimal dRate = Converter.ConvertToDecimal(gsRates.UpdatedRows[0].Cells["gcRate"].Value);
-				DateTime dtExpire = DateTime.Parse((gsRates.UpdatedRows[0].Cells["gcExpire"].Value).ToString());
-				DateTime dtEffective = DateTime.Parse((gsRates.UpdatedRows[0].Cells["gcEffective"].Value).ToString());
+				DateTime dtExpire = String.IsNullOrWhiteSpace(Convert.ToString(gsRates.UpdatedRows[0].Cells["gcExpire"].Value)) ? NullDefault.DateTimeDefault : DateTime.Parse((gsRates.UpdatedRows[0].Cells["gcExpire"].Value).ToString());
+				DateTime dtEffective = String.IsNullOrWhiteSpace(Convert.ToString(gsRates.UpdatedRows[0].Cells["gcEffective"].Value)) ? NullDefault.DateTimeDefault : DateTime.Parse((gsRates.UpdatedRows[0].Cells["gcEffective"].Value).ToString());
 				double dbMinQty = Converter.CastToDouble(gsRates.UpdatedRows[0].Cells["gcMinQty"].Value);
 				double dbMaxQty = Converter.CastToDouble(gsRates.UpdatedRows[0].Cells["gcMaxQty"].Value);
 				decimal dMinCost = Converter.ConvertToDecimal(gsRates.UpdatedRows[0].Cells["gcMinTotalCost"].Value);
