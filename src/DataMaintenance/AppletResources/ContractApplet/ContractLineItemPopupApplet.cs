@@ -120,11 +120,11 @@ namespace Welririx.Contract {
 		private Result LoadTree(string sSection, string sSubSection, string sReference, string sDescription)
 		{
 			Result oResult = Result.Success;
-			int oContractKey;
+			int iContractKey;
 
-			oContractKey = (int)this.GetStateValue("_ContractKey");
+			iContractKey = (int)this.GetStateValue("_ContractKey");
 
-			IServiceContract ContractCollection = ServerApplication.NewComponent("Welririx.Contract.ServiceContract" , this.CurrentUser) as IServiceContract;
+			IServiceContract oContract = ServerApplication.NewComponent("Welririx.Contract.ServiceContract" , this.CurrentUser) as IServiceContract;
 			
 			System.Data.DataTable tbl = new System.Data.DataTable("dtTree");
 			System.Data.DataRow row;
@@ -141,10 +141,10 @@ namespace Welririx.Contract {
 			tbl.Columns.Add(new System.Data.DataColumn("gcContractLineItemKey", typeof(System.Int32)));
 			tbl.Columns.Add(new System.Data.DataColumn("gcDescription", typeof(System.String)));
 
-			ContractCollection.ContractKey = oContractKey;
-			ContractCollection.LoadByKey();
+			oContract.ContractKey = iContractKey;
+			oContract.LoadByKey();
 						
-			foreach (IServiceContractLineItem Item in ContractCollection.ContractLineItems)
+			foreach (IServiceContractLineItem Item in oContract.ContractLineItems)
 			{
 
 				row = tbl.NewRow();			
@@ -168,7 +168,7 @@ namespace Welririx.Contract {
 				{
 				if (!Item["gcSection"].ToString().Trim().Equals(""))
 				{
-				htSection.Add((System.String)Item["gcContractLineItemKey"].ToString() + "_" + Item["gcSection"].ToString());
+				htSection.Add(Item["gcContractLineItemKey"].ToString() + "_" + Item["gcSection"].ToString());
 				string sDescription1 = " ()";
 				if (Item["gcDescription"].ToString().Length > 50)
 					sDescription1 = " ( " + Item["gcDescription"].ToString().Substring(0,50) + " )";
@@ -195,7 +195,7 @@ namespace Welririx.Contract {
 			{
 				if (!Item["gcSection"].ToString().Trim().Equals("") && !htSection.Contains(Item["gcSection"].ToString()))
 				{
-					htSection.Add((System.String)"0_" + Item["gcSection"].ToString());
+					htSection.Add("0_" + Item["gcSection"].ToString());
 					AddChildNodesToTree("0_" + Item["gcSection"].ToString(), Item["gcSection"].ToString(), null, "Sect", false);
 					sSearchSection = Item["gcSection"].ToString();
 					foreach(System.Data.DataRow rowval in  arrAllRows)
@@ -234,7 +234,7 @@ namespace Welririx.Contract {
 			{
 				if (!Item["gcSection"].ToString().Trim().Equals("") && !htSection.Contains(Item["gcSection"].ToString()))
 				{
-					htSection.Add((System.String)"0_" + Item["gcSection"].ToString());
+					htSection.Add("0_" + Item["gcSection"].ToString());
 					AddChildNodesToTree("0_" + Item["gcSection"].ToString(), Item["gcSection"].ToString(), null, "Sect", false);
 					sSearchSection = Item["gcSection"].ToString();
 					foreach(System.Data.DataRow rowval in  arrAllRows)
@@ -252,7 +252,7 @@ namespace Welririx.Contract {
 				{
 					if (!htSubSection.Contains(Item["gcSubSection"].ToString()))
 					{
-						htSubSection.Add((System.String)"0_" + Item["gcSection"].ToString() + "_" + Item["gcSubSection"].ToString());
+						htSubSection.Add("0_" + Item["gcSection"].ToString() + "_" + Item["gcSubSection"].ToString());
 						AddChildNodesToTree("0_" + Item["gcSection"].ToString() + "_" + Item["gcSubSection"].ToString(), Item["gcSubSection"].ToString(), "Sect_" + Item["gcSection"].ToString(), "Sub", false);
 						sSearchSection = Item["gcSection"].ToString() + "_" + Item["gcSubSection"].ToString() ;
 						foreach(System.Data.DataRow rowval in  arrAllRows)
@@ -344,7 +344,7 @@ namespace Welririx.Contract {
 				{
 					string[] SplitArr;
 					char[] charArr = new char[]{'_'};
-					SplitArr=sNode.Split(charArr);;
+					SplitArr=sNode.Split(charArr);
 					
 					if(SplitArr.Length > 0 && Converter.CastToInt(SplitArr[1]) > 0)
 					{
@@ -415,27 +415,27 @@ namespace Welririx.Contract {
 			string sAttributeGroupType = "Contract";
 			string sAttribute = "";
 			string value = "";
-			System.Collections.ArrayList MyArrayList = new System.Collections.ArrayList();
+			System.Collections.ArrayList objNames = new System.Collections.ArrayList();
 			
-			MyArrayList.Add("ServiceContractLineItem.Contract.ContractKey");
-			MyArrayList.Add("ServiceContractLineItem.Section");
-			MyArrayList.Add("ServiceContractLineItem.Subsection");
-			MyArrayList.Add("ServiceContractLineItem.Reference");
-			MyArrayList.Add("ServiceContractLineItem.Description");
+			objNames.Add("ServiceContractLineItem.Contract.ContractKey");
+			objNames.Add("ServiceContractLineItem.Section");
+			objNames.Add("ServiceContractLineItem.Subsection");
+			objNames.Add("ServiceContractLineItem.Reference");
+			objNames.Add("ServiceContractLineItem.Description");
 
-			System.Collections.ArrayList MyArrayList2 = new System.Collections.ArrayList();
+			System.Collections.ArrayList sFieldValues = new System.Collections.ArrayList();
 			
-			MyArrayList2.Add(sContractKey);
-			MyArrayList2.Add(sSection);
-			MyArrayList2.Add(sSubsection);
-			MyArrayList2.Add(sReference);
-			MyArrayList2.Add(sDescription);
+			sFieldValues.Add(sContractKey);
+			sFieldValues.Add(sSection);
+			sFieldValues.Add(sSubsection);
+			sFieldValues.Add(sReference);
+			sFieldValues.Add(sDescription);
 			int i;
 
-			for (i=0; i < MyArrayList.Count; i++)
+			for (i=0; i < objNames.Count; i++)
 				{
-					value = MyArrayList2[i].ToString().Trim();
-				 sAttribute = MyArrayList[i].ToString();
+					value = sFieldValues[i].ToString().Trim();
+				 sAttribute = objNames[i].ToString();
 
 				if (value.Length > 0) 
 				{
