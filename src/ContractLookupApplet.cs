@@ -93,7 +93,7 @@ namespace Welririx.Contract
             {
                 int selectedKey = Converter.CastToInt(gsObject.SelectedKey);
                 
-                SaveStateValue(SV_Deleted, Converter.CastToInt(selectedKey));
+                SaveStateValue(SV_Deleted, selectedKey);
                 IContractorCostCollection ccColl = ServerApplication.NewComponent("Welririx.WorkManagement.ContractorCostCollection", this.CurrentUser) as IContractorCostCollection;
                 IGroupProjectContractorCostCollection gpccColl = ServerApplication.NewComponent("Welririx.WorkManagement.GroupProjectContractorCostCollection", this.CurrentUser) as IGroupProjectContractorCostCollection;
                 IContractorInspectionCostCollection icColl = ServerApplication.NewComponent("Welririx.CRM.ContractorInspectionCostCollection", this.CurrentUser) as Welririx.CRM.IContractorInspectionCostCollection;

@@ -22,7 +22,7 @@ namespace Welririx.Contract
         
         // State variables for tracking of addition/update of nodes
         protected const string SV_DeletedRate = "DeletedRate";
-        protected const string _CurrentRateKey = "CurrentRateKey";
+        protected const string SV_CurrentRateKey = "CurrentRateKey";
         
         protected Hashtable htNodes;
                           
@@ -66,7 +66,7 @@ namespace Welririx.Contract
 
             ClearStateValue("uccRateID");
             ClearStateValue(SV_DeletedRate);
-            ClearStateValue(_CurrentRateKey);
+            ClearStateValue(SV_CurrentRateKey);
         }
 
         #endregion
@@ -612,7 +612,7 @@ namespace Welririx.Contract
         }
         
 
-        private Result CreateChildTreeNodeWeb(string NodeID, string DisplayName, string NodeType, string ControlID, out TreeNodeWeb web)
+        private Result CreateChildTreeNodeWeb(string NodeID, string DisplayName, string NodeType, string ContrID, out TreeNodeWeb web)
         {
             Result res = Result.Success;
 
@@ -674,7 +674,7 @@ namespace Welririx.Contract
 
                     if (HasRight(10678))
                     {
-                        mnuCmdAdd.ServerRuleParameter = "Sect¿" + NodeID + "¿" + ControlID;
+                        mnuCmdAdd.ServerRuleParameter = "Sect¿" + NodeID + "¿" + ContrID;
                         web.ContextMenu.Add(mnuCmdAdd);
 
                         mnuCmdUpdate.ServerRuleParameter = mnuCmdAdd.ServerRuleParameter + "¿MultipleRates";
@@ -690,7 +690,7 @@ namespace Welririx.Contract
                     {
                         if (HasRight(10678))
                         {
-                            mnuCmdAdd.ServerRuleParameter = "Sub¿" + NodeID + "¿" + ControlID;
+                            mnuCmdAdd.ServerRuleParameter = "Sub¿" + NodeID + "¿" + ContrID;
                             web.ContextMenu.Add(mnuCmdAdd);
 
                             mnuCmdUpdate.ServerRuleParameter = mnuCmdAdd.ServerRuleParameter + "¿MultipleRates";
@@ -706,7 +706,7 @@ namespace Welririx.Contract
                     {
                         if (HasRight(10678))
                         {
-                            mnuCmdAdd.ServerRuleParameter = "Ref¿" + NodeID + "¿" + ControlID;
+                            mnuCmdAdd.ServerRuleParameter = "Ref¿" + NodeID + "¿" + ContrID;
                             web.ContextMenu.Add(mnuCmdAdd);
 
                             mnuCmdUpdate.ServerRuleParameter = mnuCmdAdd.ServerRuleParameter + "¿MultipleRates";
@@ -792,7 +792,7 @@ namespace Welririx.Contract
                     }
                 }
 
-                res += CallChildApplet("Welririx.Contract.CreateContractRatesApplet", new Welririx.UI.Web.Events.EventDelegate(OnLoadRatesPage), (int)comp.ContractKey, strContrID, strSectID, strSubID, strRefID, rateKey);
+                res += CallChildApplet("Welririx.Contract.CreateContractRatesApplet", new Welririx.UI.Web.Events.EventDelegate(OnLoadRatesPage), comp.ContractKey, strContrID, strSectID, strSubID, strRefID, rateKey);
 
             }
 
@@ -859,13 +859,13 @@ namespace Welririx.Contract
 
                 if (IsMulti)
                 {
-                    res += CallChildApplet("Welririx.Contract.CreateContractRatesApplet", new Welririx.UI.Web.Events.EventDelegate(OnLoadRatesPage), (int)comp.ContractKey, strContrID, strSectID, strSubID, strRefID);
+                    res += CallChildApplet("Welririx.Contract.CreateContractRatesApplet", new Welririx.UI.Web.Events.EventDelegate(OnLoadRatesPage), comp.ContractKey, strContrID, strSectID, strSubID, strRefID);
                 }
                 else
                 {
-                    res += CallChildApplet("Welririx.Contract.CreateContractRatesApplet", new Welririx.UI.Web.Events.EventDelegate(OnReturnFromSingleRateUpdate), (int)comp.ContractKey, rateKey);
+                    res += CallChildApplet("Welririx.Contract.CreateContractRatesApplet", new Welririx.UI.Web.Events.EventDelegate(OnReturnFromSingleRateUpdate), comp.ContractKey, rateKey);
                     // save statevalue for single rate update
-                    SaveStateValue(_CurrentRateKey, rateKey);
+                    SaveStateValue(SV_CurrentRateKey, rateKey);
                 }
             }
 
@@ -876,7 +876,7 @@ namespace Welririx.Contract
         {
             Result res = Result.Success;
 
-            int intRateKey = Converter.CastToInt(GetStateValue(_CurrentRateKey));
+            int intRateKey = Converter.CastToInt(GetStateValue(SV_CurrentRateKey));
             IServiceContractRate rate = base.NewComponent<IServiceContractRate>();
             rate.RateKey = intRateKey;
             res += rate.LoadByKey();
@@ -929,7 +929,7 @@ namespace Welririx.Contract
                 string NodeSelected = tss.ActionNodeId;
                 if (NodeSelected != null && NodeSelected.Length > 0)
                 {
-                    string[] arrComponent = NodeSelected.ToString().Split('¿');
+                    string[] arrComponent = NodeSelected.Split('¿');
 
                     if (arrComponent.Length > 0)
                     {
@@ -1036,7 +1036,7 @@ namespace Welririx.Contract
                 string NodeSelected = tss.ActionNodeId;
                 if (NodeSelected != null && NodeSelected.Length > 0)
                 {
-                    string[] arrComponent = NodeSelected.ToString().Split('¿');
+                    string[] arrComponent = NodeSelected.Split('¿');
 
                     if (arrComponent.Length > 0)
                     {
@@ -1121,7 +1121,7 @@ namespace Welririx.Contract
                         string NodeSelected = this.GetStateValue(SV_DeletedRate) as string;
                         if (NodeSelected != null && NodeSelected.Length > 0)
                         {
-                            string[] arrComponent = NodeSelected.ToString().Split('¿');
+                            string[] arrComponent = NodeSelected.Split('¿');
 
                             rateKey = Converter.CastToInt(arrComponent[1]);
                             rate.RateKey = rateKey;

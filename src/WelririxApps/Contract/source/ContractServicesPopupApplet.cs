@@ -614,7 +614,7 @@ namespace Welririx.Contract
 		{
 			Result result = Result.Success;   // assume success		
 
-			IServiceContractCollection oLineItems = ServerApplication.NewComponent("Welririx.Contract.ServiceContractCollection", CurrentUser) as IServiceContractCollection;
+			IServiceContractCollection oContracts = ServerApplication.NewComponent("Welririx.Contract.ServiceContractCollection", CurrentUser) as IServiceContractCollection;
 
 			//this grabs all the valid contracts...
 			SqlBuilder oSql;
@@ -627,22 +627,22 @@ namespace Welririx.Contract
 
             result += AddDateChecks(oSql.WhereOperatives);
 			
-			result += oLineItems.Load(oSql.WhereOperatives);
+			result += oContracts.Load(oSql.WhereOperatives);
 
 			bool success = false;
             ArrayList ContractKeys = new ArrayList();
-            foreach (IServiceContract oLI in oLineItems)
+            foreach (IServiceContract oContract in oContracts)
 			{
 				success = true;
-                if (ContractKeys.Contains(oLI.ContractKey))
+                if (ContractKeys.Contains(oContract.ContractKey))
                 {
                     success = false;
                 }
 				if (success)
 				{
 					
-                    result += AddChildNodesToTree(oLI.ContractID + "*" + oLI.ContractKey.ToString() , oLI.ContractID, null, "Cont", true, true);
-					ContractKeys.Add(oLI.ContractKey);
+                    result += AddChildNodesToTree(oContract.ContractID + "*" + oContract.ContractKey.ToString() , oContract.ContractID, null, "Cont", true, true);
+					ContractKeys.Add(oContract.ContractKey);
 				}
 			}
 

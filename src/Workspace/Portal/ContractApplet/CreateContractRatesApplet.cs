@@ -361,32 +361,32 @@ namespace Welririx.Contract
 							else
 							{
 								//Validation
-								string appErr2044010 = "InvalidLineItemRate";
-								result += LoadLocalString(ref appErr2044010, appErr2044010);
-								result += new Result(2044010L, ResultSeverity.Exception, appErr2044010);
+								string sMessage = "InvalidLineItemRate";
+								result += LoadLocalString(ref sMessage, sMessage);
+								result += new Result(2044010L, ResultSeverity.Exception, sMessage);
 							}
 						}
 						else
 						{
 							//Validation
-							string appErr2044010 = "InvalidLineItemRate";
-							result += LoadLocalString(ref appErr2044010, appErr2044010);
-							result += new Result(2044010L, ResultSeverity.Exception, appErr2044010);
+							string sMessage = "InvalidLineItemRate";
+							result += LoadLocalString(ref sMessage, sMessage);
+							result += new Result(2044010L, ResultSeverity.Exception, sMessage);
 						}
 					}
 					else
 					{
 						// display the rate exit combination status
-						string exis2044009 = "RateExists";
-						result += LoadLocalString(ref exis2044009, exis2044009);
-						result += new Result(2044009L, ResultSeverity.Exception, exis2044009);
+						string sMessage = "RateExists";
+						result += LoadLocalString(ref sMessage, sMessage);
+						result += new Result(2044009L, ResultSeverity.Exception, sMessage);
 					}
 				}
 				else
 				{
-					string appErr2044001 = "InvalidContractorID";
-                    appErr2044001 = LoadLocalString(appErr2044001);
-					result += new Result(2044001L, ResultSeverity.Exception, appErr2044001);
+					string sMessage = "InvalidContractorID";
+                    sMessage = LoadLocalString(sMessage);
+					result += new Result(2044001L, ResultSeverity.Exception, sMessage);
 				}
 				
 			}
@@ -563,15 +563,15 @@ namespace Welririx.Contract
 			if (iContactKey != -1)
 			{
 				//Get the info based on the contactidentitykey
-				Welririx.Resources.IContactIdentity ContractorID = (Welririx.Resources.IContactIdentity)this.NewComponent("Welririx.Resources.ContactIdentity");
-				ContractorID.IdentityKey = iContactKey;
-				ContractorID.LoadByKey();
+				Welririx.Resources.IContactIdentity oIdentity = (Welririx.Resources.IContactIdentity)this.NewComponent("Welririx.Resources.ContactIdentity");
+				oIdentity.IdentityKey = iContactKey;
+				oIdentity.LoadByKey();
 
 				//Check the ContractorID with the database for rates if exist
 				IServiceContractRate oRate = (IServiceContractRate)CompList.GetByID(m_CNTCRATE);
 				if (oRate != null)
 				{
-					oRate.ContractorContact.ContractorId = ContractorID.ContractorId;
+					oRate.ContractorContact.ContractorId = oIdentity.ContractorId;
 					oRate.ContractorContact.LoadByContractorId();
 				}
 			}
