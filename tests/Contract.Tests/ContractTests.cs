@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Welririx.Contract.Tests
 {
-    public class ContractJobTests
+    public class ContractTests
     {
         internal static PortalClient NewClient()
         {
@@ -45,11 +45,11 @@ namespace Welririx.Contract.Tests
         public void CreateContractSavesAndStartsTheViewer()
         {
             PortalClient client = NewClient();
-            List<string> output = CreateContract(client, "JOB1-A", "2026-01-01", "");
+            List<string> output = CreateContract(client, "NEW-A", "2026-01-01", "");
 
-            ServiceContract saved = Load("JOB1-A");
+            ServiceContract saved = Load("NEW-A");
             Assert.True(saved.ContractKey > 1);
-            Assert.Equal("Contract JOB1-A", saved.ContractDescription);
+            Assert.Equal("Contract NEW-A", saved.ContractDescription);
             Assert.Equal(new DateTime(2026, 1, 1), saved.EffectiveDate);
             Assert.Equal("window closed: CreateContract.aspx", output[0]);
             Assert.Equal("window opened: ContractInfoViewer.aspx", output[1]);
@@ -59,13 +59,13 @@ namespace Welririx.Contract.Tests
         public void CreateContractRefusesAnExistingID()
         {
             PortalClient client = NewClient();
-            CreateContract(client, "JOB1-DUP", "", "");
+            CreateContract(client, "NEW-DUP", "", "");
             client.Close();
-            List<string> output = CreateContract(client, "JOB1-DUP", "2026-02-02", "");
+            List<string> output = CreateContract(client, "NEW-DUP", "2026-02-02", "");
 
             Assert.Equal(new[] { "validation ebContractID: A contract with this ID already exists." }, output);
             Assert.Equal("CreateContract.aspx", client.ActiveWindow.Name);
-            Assert.Equal(NullDefault.DateTimeDefault, Load("JOB1-DUP").EffectiveDate);
+            Assert.Equal(NullDefault.DateTimeDefault, Load("NEW-DUP").EffectiveDate);
         }
 
         [Fact]
@@ -73,37 +73,37 @@ namespace Welririx.Contract.Tests
         {
             PortalClient client = NewClient();
             DateTime today = DateTime.Today;
-            CreateContract(client, "JOB2-NOW", today.AddDays(-10).ToString("yyyy-MM-dd"), today.ToString("yyyy-MM-dd"));
-            CreateContract(client, "JOB2-OPEN", "", "");
-            CreateContract(client, "JOB2-EXPIRED", "", today.AddDays(-1).ToString("yyyy-MM-dd"));
-            CreateContract(client, "JOB2-LATER", today.AddDays(1).ToString("yyyy-MM-dd"), "");
+            CreateContract(client, "FIND-NOW", today.AddDays(-10).ToString("yyyy-MM-dd"), today.ToString("yyyy-MM-dd"));
+            CreateContract(client, "FIND-OPEN", "", "");
+            CreateContract(client, "FIND-EXPIRED", "", today.AddDays(-1).ToString("yyyy-MM-dd"));
+            CreateContract(client, "FIND-LATER", today.AddDays(1).ToString("yyyy-MM-dd"), "");
 
             client.Open("Welririx.Contract.ContractLookupApplet");
-            Assert.Equal(new[] { "JOB2-NOW", "JOB2-OPEN", "JOB2-EXPIRED", "JOB2-LATER" }, Search(client, "job2-%", false));
-            Assert.Equal(new[] { "JOB2-NOW", "JOB2-OPEN" }, Search(client, "JOB2-%", true));
+            Assert.Equal(new[] { "FIND-NOW", "FIND-OPEN", "FIND-EXPIRED", "FIND-LATER" }, Search(client, "find-%", false));
+            Assert.Equal(new[] { "FIND-NOW", "FIND-OPEN" }, Search(client, "FIND-%", true));
         }
 
         [Fact]
         public void DeleteAContractOrExpireItWhenACostUsesIt()
         {
             PortalClient client = NewClient();
-            CreateContract(client, "JOB3-FREE", "", "");
-            CreateContract(client, "JOB3-USED", "", "");
-            int used = Load("JOB3-USED").ContractKey;
+            CreateContract(client, "DROP-FREE", "", "");
+            CreateContract(client, "DROP-USED", "", "");
+            int used = Load("DROP-USED").ContractKey;
             client.Record("Welririx.CRM.ContractorInspectionCost", new Dictionary<string, string> { { "Contract.ContractKey", used.ToString() } });
 
             client.Open("Welririx.Contract.ContractLookupApplet");
-            Search(client, "JOB3-%", false);
-            client.Select("gContracts", Load("JOB3-FREE").ContractKey.ToString());
+            Search(client, "DROP-%", false);
+            client.Select("gContracts", Load("DROP-FREE").ContractKey.ToString());
             Assert.Equal(new[] { "message: Delete the selected contract with its line items and rates? [Yes/No]" }, client.Click("button2"));
             client.Answer("Yes");
-            Assert.True(Load("JOB3-FREE").ContractKey == 0);
-            Assert.Single(Search(client, "JOB3-%", false));
+            Assert.True(Load("DROP-FREE").ContractKey == 0);
+            Assert.Single(Search(client, "DROP-%", false));
 
             client.Select("gContracts", used.ToString());
             Assert.StartsWith("message: Costs have been charged", client.Click("button2")[0]);
             client.Answer("Yes");
-            Assert.Equal(DateTime.Today, Load("JOB3-USED").ExpireDate);
+            Assert.Equal(DateTime.Today, Load("DROP-USED").ExpireDate);
             Assert.Contains(DateTime.Today.ToString("yyyy-MM-dd"), client.Show());
         }
     }

@@ -12,8 +12,8 @@ namespace Welririx.Contract.Tests
         /// <summary>A contract made as a user makes it: created, then a line item added in the viewer that opens.</summary>
         internal static PortalClient ContractWithLineItem(string id, string section, string subsection, string reference)
         {
-            PortalClient client = ContractJobTests.NewClient();
-            ContractJobTests.CreateContract(client, id, "", "");
+            PortalClient client = ContractTests.NewClient();
+            ContractTests.CreateContract(client, id, "", "");
             client.Click("btnAddLineItem");
             client.Set("ebSection", section);
             client.Set("ebSubSection", subsection);
@@ -27,13 +27,13 @@ namespace Welririx.Contract.Tests
 
         internal static ServiceContractLineItem[] LineItems(string contractId)
         {
-            return ContractJobTests.Load(contractId).ContractLineItems.Cast<ServiceContractLineItem>().ToArray();
+            return ContractTests.Load(contractId).ContractLineItems.Cast<ServiceContractLineItem>().ToArray();
         }
 
         [Fact]
         public void ViewAndUpdateAContract()
         {
-            PortalClient client = ContractWithLineItem("JOB4-VIEW", "A", "", "");
+            PortalClient client = ContractWithLineItem("VIEW-A", "A", "", "");
             Assert.Contains("*tpgLineItems*", client.Show());
             Assert.Contains(" | A |  |  | Item A |", client.Show());
 
@@ -42,7 +42,7 @@ namespace Welririx.Contract.Tests
             client.Set("ebDescription", "Updated");
             Assert.Equal(new[] { "window closed: ContractInfoViewer.aspx" }, client.Click("btnSave"));
 
-            ServiceContract saved = ContractJobTests.Load("JOB4-VIEW");
+            ServiceContract saved = ContractTests.Load("VIEW-A");
             Assert.Equal("Renewed yearly", saved.Comments);
             Assert.Equal("Updated", saved.ContractDescription);
         }
@@ -50,37 +50,37 @@ namespace Welririx.Contract.Tests
         [Fact]
         public void DuplicateAContractWithRatesOrNothing()
         {
-            PortalClient client = ContractWithLineItem("JOB5-SRC", "A", "1", "");
-            ServiceContractLineItem item = LineItems("JOB5-SRC")[0];
-            DataLayerTests.AddRate(item, DataLayerTests.AddContractor("JOB5-C"), 20);
+            PortalClient client = ContractWithLineItem("DUP-SRC", "A", "1", "");
+            ServiceContractLineItem item = LineItems("DUP-SRC")[0];
+            DataLayerTests.AddRate(item, DataLayerTests.AddContractor("DUP-C"), 20);
 
             client.Click("btnDuplicate");
-            client.Set("ebContractID", "JOB5-SRC");
+            client.Set("ebContractID", "DUP-SRC");
             Assert.Equal(new[] { "validation ebContractID: A contract with this ID already exists." }, client.Click("button1"));
-            client.Set("ebContractID", "JOB5-RATES");
+            client.Set("ebContractID", "DUP-RATES");
             client.Set("rbaOptions", "Rates");
             Assert.Equal(new[] { "message: The contract has been duplicated. [OK]", "window closed: DuplicateContract.aspx" }, client.Click("button1"));
 
-            ServiceContractLineItem copy = LineItems("JOB5-RATES").Single();
+            ServiceContractLineItem copy = LineItems("DUP-RATES").Single();
             Assert.NotEqual(item.ContractLineItemKey, copy.ContractLineItemKey);
             Assert.Equal("1", copy.Subsection);
             ServiceContractRate rate = copy.ServicesRates.Cast<ServiceContractRate>().Single();
             Assert.Equal(20, rate.Rate);
             Assert.Equal(copy.Contract.ContractKey, rate.Contract.ContractKey);
-            Assert.Equal("JOB5-C", rate.ContractorContact.ContractorId);
+            Assert.Equal("DUP-C", rate.ContractorContact.ContractorId);
 
             client.Answer("OK");
             client.Click("btnDuplicate");
-            client.Set("ebContractID", "JOB5-NONE");
+            client.Set("ebContractID", "DUP-NONE");
             client.Click("button1");
-            Assert.Empty(LineItems("JOB5-NONE"));
-            Assert.Equal("Contract JOB5-SRC", ContractJobTests.Load("JOB5-NONE").ContractDescription);
+            Assert.Empty(LineItems("DUP-NONE"));
+            Assert.Equal("Contract DUP-SRC", ContractTests.Load("DUP-NONE").ContractDescription);
         }
 
         [Fact]
         public void AddAndUpdateLineItems()
         {
-            PortalClient client = ContractWithLineItem("JOB6-ADD", "A", "", "");
+            PortalClient client = ContractWithLineItem("LINE-ADD", "A", "", "");
             client.Click("btnAddLineItem");
             client.Set("ebSection", "B");
             Assert.Equal(new[] { "message: The line item has been saved. [OK]" }, client.Click("button1"));
@@ -90,21 +90,21 @@ namespace Welririx.Contract.Tests
             client.Click("btnAddLineItem");
             client.Set("ebSection", "C");
             Assert.Equal(new[] { "window closed: ContractLineItem.aspx" }, client.Click("btnSaveClose"));
-            Assert.Equal(new[] { "A", "B", "C" }, LineItems("JOB6-ADD").Select(i => i.Section));
+            Assert.Equal(new[] { "A", "B", "C" }, LineItems("LINE-ADD").Select(i => i.Section));
 
-            int key = LineItems("JOB6-ADD")[1].ContractLineItemKey;
+            int key = LineItems("LINE-ADD")[1].ContractLineItemKey;
             client.Edit("gdLineItems", key.ToString());
             Assert.DoesNotContain("btnSaveClose", client.Show());
             client.Set("ebDescription", "Edging");
             Assert.Equal(new[] { "window closed: ContractLineItem.aspx" }, client.Click("button1"));
-            Assert.Equal("Edging", LineItems("JOB6-ADD")[1].Description);
+            Assert.Equal("Edging", LineItems("LINE-ADD")[1].Description);
             Assert.Contains(key + " | B |  |  | Edging |", client.Show());
         }
 
         [Fact]
         public void LineItemRulesRefuseTheSave()
         {
-            PortalClient client = ContractWithLineItem("JOB6-RULES", "A", "", "");
+            PortalClient client = ContractWithLineItem("LINE-RULES", "A", "", "");
             client.Click("btnAddLineItem");
             client.Set("ebSection", "B");
             client.Set("ebMinRate", "60");
@@ -115,23 +115,23 @@ namespace Welririx.Contract.Tests
             Assert.Equal(new[] { "message: A subsection must be given where a reference is given. [OK]" }, client.Click("btnSaveClose"));
             client.Set("ebMaxRate", "x");
             Assert.Equal(new[] { "validation ebMaxRate: 'x' is not a valid value" }, client.Click("btnSaveClose"));
-            Assert.Single(LineItems("JOB6-RULES"));
+            Assert.Single(LineItems("LINE-RULES"));
         }
 
         [Fact]
         public void DeleteALineItemUnlessARateUsesIt()
         {
-            PortalClient client = ContractWithLineItem("JOB7-DEL", "A", "", "");
+            PortalClient client = ContractWithLineItem("LINEDEL-DEL", "A", "", "");
             client.Click("btnAddLineItem");
             client.Set("ebSection", "B");
             client.Click("btnSaveClose");
-            ServiceContractLineItem[] items = LineItems("JOB7-DEL");
-            DataLayerTests.AddRate(items[0], DataLayerTests.AddContractor("JOB7-C"), 20);
+            ServiceContractLineItem[] items = LineItems("LINEDEL-DEL");
+            DataLayerTests.AddRate(items[0], DataLayerTests.AddContractor("LINEDEL-C"), 20);
 
             Assert.Equal(new[] { "message: This line item cannot be deleted while rates use it. [OK]" }, client.Delete("gdLineItems", items[0].ContractLineItemKey.ToString()));
             Assert.Contains(items[0].ContractLineItemKey + " | A |", client.Show());
             Assert.Empty(client.Delete("gdLineItems", items[1].ContractLineItemKey.ToString()));
-            Assert.Single(LineItems("JOB7-DEL"));
+            Assert.Single(LineItems("LINEDEL-DEL"));
             Assert.DoesNotContain(items[1].ContractLineItemKey + " | B |", client.Show());
         }
     }

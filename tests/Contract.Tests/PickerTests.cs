@@ -22,18 +22,18 @@ namespace Welririx.Contract.Tests
         [Fact]
         public void PickContractServicesForAWorkOrder()
         {
-            ServiceContract contract = ContractWithRate("JOB14-IN", "JOB14-C", NullDefault.DateTimeDefault);
-            ServiceContract expired = ContractWithRate("JOB14-OUT", "JOB14-X", DateTime.Today.AddDays(-1));
-            PortalClient client = ContractJobTests.NewClient();
+            ServiceContract contract = ContractWithRate("PICK-IN", "PICK-C", NullDefault.DateTimeDefault);
+            ServiceContract expired = ContractWithRate("PICK-OUT", "PICK-X", DateTime.Today.AddDays(-1));
+            PortalClient client = ContractTests.NewClient();
             client.Open("Welririx.Contract.ContractServicesPopupApplet", "", "", "A", "", "", true);
-            string cont = "Cont*JOB14-IN*" + contract.ContractKey;
-            Assert.Contains(cont + " \"JOB14-IN\"", client.Show());
-            Assert.DoesNotContain("JOB14-OUT", client.Show());
+            string cont = "Cont*PICK-IN*" + contract.ContractKey;
+            Assert.Contains(cont + " \"PICK-IN\"", client.Show());
+            Assert.DoesNotContain("PICK-OUT", client.Show());
 
             client.Expand("trTree", cont);
-            string cntr = "Cntr*JOB14-C*" + cont;
+            string cntr = "Cntr*PICK-C*" + cont;
             client.Expand("trTree", cntr);
-            int item = ContractViewerTests.LineItems("JOB14-IN")[0].ContractLineItemKey;
+            int item = ContractViewerTests.LineItems("PICK-IN")[0].ContractLineItemKey;
             string sect = "Sect*" + item + "*A*" + cntr;
             client.Expand("trTree", sect);
             string sub = "Sub*" + item + "*1*" + sect;
@@ -43,40 +43,40 @@ namespace Welririx.Contract.Tests
             client.Answer("OK");
 
             client.Select("trTree", "Ref*" + item + "*R*" + sub);
-            Assert.Equal(new[] { "window closed: ContractServicesPopup.aspx, values handed back: " + contract.ContractKey + ", JOB14-C, " + item }, client.Click("btnSelect"));
+            Assert.Equal(new[] { "window closed: ContractServicesPopup.aspx, values handed back: " + contract.ContractKey + ", PICK-C, " + item }, client.Click("btnSelect"));
 
             client.Open("Welririx.Contract.ContractServicesPopupApplet", expired.ContractKey.ToString(), "", "", "", "");
             Assert.DoesNotContain("Cont*", client.Show());
             client.Set("SearchEdit_ebContract", "");
-            client.Set("SearchEdit_ebContractor", "JOB14-%");
+            client.Set("SearchEdit_ebContractor", "PICK-%");
             client.Click("btnSearch");
             Assert.Contains(cont, client.Show());
-            Assert.DoesNotContain("JOB14-OUT", client.Show());
-            ContactIdentity contractor = new ContactIdentity { ContractorId = "JOB14-C" };
+            Assert.DoesNotContain("PICK-OUT", client.Show());
+            ContactIdentity contractor = new ContactIdentity { ContractorId = "PICK-C" };
             contractor.LoadByContractorId();
-            client.Set("SearchEdit_ebContractor", "JOB14-C");
+            client.Set("SearchEdit_ebContractor", "PICK-C");
             Assert.Equal(new[] { "ContractorLookupApplet closed, values handed back: " + contractor.IdentityKey }, client.Click("btnContractor"));
-            Assert.Contains("SearchEdit_ebContractor: JOB14-C", client.Show());
+            Assert.Contains("SearchEdit_ebContractor: PICK-C", client.Show());
         }
 
         [Fact]
         public void PickAContractorAmongContractorsOnly()
         {
-            ContactIdentity contractor = DataLayerTests.AddContractor("JOB15-C");
+            ContactIdentity contractor = DataLayerTests.AddContractor("CNTR-C");
             contractor.City = "Oslo";
             contractor.Update();
-            ContactIdentity other = DataLayerTests.AddContractor("JOB15-P");
+            ContactIdentity other = DataLayerTests.AddContractor("CNTR-P");
             other.IsContractor = "N";
             other.City = "Oslo";
             other.Update();
 
-            PortalClient client = ContractJobTests.NewClient();
+            PortalClient client = ContractTests.NewClient();
             Assert.Equal(new[] { "modal window opened: ContractorSearch.ascx" }, client.Open("Welririx.Contract.ContractorPopupApplet", true));
-            client.Set("contractorId", "JOB15-%");
+            client.Set("contractorId", "CNTR-%");
             client.Click("btnSearch");
             string shown = client.Show();
-            Assert.Contains(contractor.IdentityKey + " | JOB15-C | Last JOB15-C", shown);
-            Assert.DoesNotContain("JOB15-P", shown);
+            Assert.Contains(contractor.IdentityKey + " | CNTR-C | Last CNTR-C", shown);
+            Assert.DoesNotContain("CNTR-P", shown);
 
             client.Select("ContractorList", contractor.IdentityKey.ToString());
             Assert.Equal(new[] { "window closed: ContractorSearch.ascx, values handed back: " + contractor.IdentityKey }, client.Click("btnSelect"));

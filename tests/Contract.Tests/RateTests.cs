@@ -37,7 +37,7 @@ namespace Welririx.Contract.Tests
         private static ServiceContractRate[] Rates(string contractId)
         {
             ServiceContractRateCollection rates = new ServiceContractRateCollection();
-            rates.Contract = ContractJobTests.Load(contractId).ContractKey;
+            rates.Contract = ContractTests.Load(contractId).ContractKey;
             rates.Load();
             return rates.Cast<ServiceContractRate>().ToArray();
         }
@@ -45,40 +45,40 @@ namespace Welririx.Contract.Tests
         [Fact]
         public void RatesTreeDetailAndNextPrevious()
         {
-            PortalClient client = RatesTab("JOB8-A", "JOB8-C");
-            AddRate(client, "JOB8-C", "20", "0", "100", "btnSaveClose");
-            int key = Rates("JOB8-A")[0].RateKey;
-            ContractJobTests.CreateContract(ContractJobTests.NewClient(), "JOB8-B", "", "");
+            PortalClient client = RatesTab("TREE-A", "TREE-C");
+            AddRate(client, "TREE-C", "20", "0", "100", "btnSaveClose");
+            int key = Rates("TREE-A")[0].RateKey;
+            ContractTests.CreateContract(ContractTests.NewClient(), "TREE-B", "", "");
 
             string tree = client.Show().Replace("\r", "");
-            Assert.Contains("    Root \"JOB8-A\" [Add Rates, Update Rates]\n      Cont¿JOB8-C \"JOB8-C\" [Add Rates, Update Rates]\n        Sect¿A¿JOB8-C \"A\"", tree);
-            Assert.Contains("            Ref¿R¿1¿A¿JOB8-C \"R\" [Add Rates, Update Rates]\n              Rates¿" + key + " \"20 / HR\" [Update Rates, Delete Rates]", tree);
+            Assert.Contains("    Root \"TREE-A\" [Add Rates, Update Rates]\n      Cont¿TREE-C \"TREE-C\" [Add Rates, Update Rates]\n        Sect¿A¿TREE-C \"A\"", tree);
+            Assert.Contains("            Ref¿R¿1¿A¿TREE-C \"R\" [Add Rates, Update Rates]\n              Rates¿" + key + " \"20 / HR\" [Update Rates, Delete Rates]", tree);
 
             client.Select("trRates", "Rates¿" + key);
             Assert.Contains("ebRate: 20", client.Show());
             Assert.Contains("ebUOM: HR", client.Show());
 
             client.Click("btnNext");
-            Assert.Contains("ebContractID: JOB8-B", client.Show());
-            Assert.Contains("Root \"JOB8-B\"", client.Show());
+            Assert.Contains("ebContractID: TREE-B", client.Show());
+            Assert.Contains("Root \"TREE-B\"", client.Show());
             client.Click("btnPrevious");
-            Assert.Contains("ebContractID: JOB8-A", client.Show());
+            Assert.Contains("ebContractID: TREE-A", client.Show());
             Assert.Contains("Rates¿" + key + " \"20 / HR\"", client.Show());
         }
 
         [Fact]
         public void AddARateWithTheLookUpAndThePopup()
         {
-            PortalClient client = RatesTab("JOB9-ADD", "JOB9-C");
+            PortalClient client = RatesTab("RATE-ADD", "RATE-C");
             client.Menu("trRates", "Root", "Add Rates");
-            client.Set("id", "JOB9-C");
-            Resources.ContactIdentity contractor = new Resources.ContactIdentity { ContractorId = "JOB9-C" };
+            client.Set("id", "RATE-C");
+            Resources.ContactIdentity contractor = new Resources.ContactIdentity { ContractorId = "RATE-C" };
             contractor.LoadByContractorId();
             Assert.Equal(new[] { "ContractorLookupApplet closed, values handed back: " + contractor.IdentityKey }, client.Click("button2"));
-            Assert.Contains("lastName: Last JOB9-C", client.Show());
+            Assert.Contains("lastName: Last RATE-C", client.Show());
 
             client.Click("button3");
-            int item = ContractViewerTests.LineItems("JOB9-ADD")[0].ContractLineItemKey;
+            int item = ContractViewerTests.LineItems("RATE-ADD")[0].ContractLineItemKey;
             Assert.Equal(new[] { "message: A valid Contract Line Item has not been selected. [OK]" }, SelectInPopup(client, "Sect_0_A"));
             client.Answer("OK");
             string node = "Ref_" + item + "_0_A_0_0_A_1_R";
@@ -87,9 +87,9 @@ namespace Welririx.Contract.Tests
 
             client.Set("ebRate", "20");
             Assert.Equal(new[] { "message: The rate has been saved. [OK]" }, client.Click("button1"));
-            ServiceContractRate rate = Rates("JOB9-ADD").Single();
+            ServiceContractRate rate = Rates("RATE-ADD").Single();
             Assert.Equal(item, rate.ContractLineItem.ContractLineItemKey);
-            Assert.Equal("JOB9-C", rate.ContractorContact.ContractorId);
+            Assert.Equal("RATE-C", rate.ContractorContact.ContractorId);
             Assert.Equal(20, rate.Rate);
         }
 
@@ -102,46 +102,46 @@ namespace Welririx.Contract.Tests
         [Fact]
         public void AddRateRefusals()
         {
-            PortalClient client = RatesTab("JOB9-REF", "JOB9-RC");
-            AddRate(client, "JOB9-RC", "20", "0", "100", "btnSaveClose");
-            Assert.Equal(new[] { "validation id: No contractor has this ID." }, AddRate(client, "JOB9-NONE", "20", "200", "300", "button1"));
+            PortalClient client = RatesTab("RATE-REF", "RATE-RC");
+            AddRate(client, "RATE-RC", "20", "0", "100", "btnSaveClose");
+            Assert.Equal(new[] { "validation id: No contractor has this ID." }, AddRate(client, "RATE-NONE", "20", "200", "300", "button1"));
             client.Close();
-            Assert.Equal(new[] { "validation ebQtyFrom: A rate of this contractor and line item already covers these quantities and dates." }, AddRate(client, "JOB9-RC", "20", "50", "300", "button1"));
+            Assert.Equal(new[] { "validation ebQtyFrom: A rate of this contractor and line item already covers these quantities and dates." }, AddRate(client, "RATE-RC", "20", "50", "300", "button1"));
             client.Close();
-            Assert.Equal(new[] { "message: The rate lies outside the line item's minimum and maximum rate or its dates. [OK]" }, AddRate(client, "JOB9-RC", "60", "200", "300", "button1"));
+            Assert.Equal(new[] { "message: The rate lies outside the line item's minimum and maximum rate or its dates. [OK]" }, AddRate(client, "RATE-RC", "60", "200", "300", "button1"));
             client.Answer("OK");
             client.Set("ebRate", "30");
             Assert.Equal(new[] { "message: The rate has been saved. [OK]" }, client.Click("button1"));
-            Assert.Equal(2, Rates("JOB9-REF").Length);
+            Assert.Equal(2, Rates("RATE-REF").Length);
             client.Answer("OK");
             client.Close();
-            AddRate(client, "JOB9-RC", "20", "400", "500", "btnSaveClose", "2027-01-01", "2027-12-31");
-            Assert.Equal(new[] { "validation ebQtyFrom: A rate of this contractor and line item already covers these quantities and dates." }, AddRate(client, "JOB9-RC", "20", "400", "500", "button1", "2026-06-01"));
-            Assert.Equal(3, Rates("JOB9-REF").Length);
+            AddRate(client, "RATE-RC", "20", "400", "500", "btnSaveClose", "2027-01-01", "2027-12-31");
+            Assert.Equal(new[] { "validation ebQtyFrom: A rate of this contractor and line item already covers these quantities and dates." }, AddRate(client, "RATE-RC", "20", "400", "500", "button1", "2026-06-01"));
+            Assert.Equal(3, Rates("RATE-REF").Length);
         }
 
         [Fact]
         public void UpdateOneRate()
         {
-            PortalClient client = RatesTab("JOB10-UPD", "JOB10-C");
-            AddRate(client, "JOB10-C", "20", "0", "100", "btnSaveClose");
-            int key = Rates("JOB10-UPD")[0].RateKey;
+            PortalClient client = RatesTab("ONE-UPD", "ONE-C");
+            AddRate(client, "ONE-C", "20", "0", "100", "btnSaveClose");
+            int key = Rates("ONE-UPD")[0].RateKey;
 
             client.Menu("trRates", "Rates¿" + key, "Update Rates");
             Assert.DoesNotContain("btnSaveClose", client.Show());
             client.Set("ebRate", "35");
             Assert.Equal(new[] { "window closed: ContractRates.aspx", "tree trRates: node Rates¿" + key + " is now \"35 / HR\"" }, client.Click("button1"));
-            Assert.Equal(35, Rates("JOB10-UPD")[0].Rate);
+            Assert.Equal(35, Rates("ONE-UPD")[0].Rate);
             Assert.Contains("ebRate: 35", client.Show());
         }
 
         [Fact]
         public void UpdateRatesInBulk()
         {
-            PortalClient client = RatesTab("JOB11-BULK", "JOB11-C");
-            AddRate(client, "JOB11-C", "20", "0", "100", "btnSaveClose");
-            AddRate(client, "JOB11-C", "30", "200", "300", "btnSaveClose");
-            int[] keys = Rates("JOB11-BULK").Select(r => r.RateKey).ToArray();
+            PortalClient client = RatesTab("BULK-RATES", "BULK-C");
+            AddRate(client, "BULK-C", "20", "0", "100", "btnSaveClose");
+            AddRate(client, "BULK-C", "30", "200", "300", "btnSaveClose");
+            int[] keys = Rates("BULK-RATES").Select(r => r.RateKey).ToArray();
 
             client.Menu("trRates", "Root", "Update Rates");
             Assert.Equal(2, client.Show().Split('\n').Count(l => l.StartsWith("    ")));
@@ -150,14 +150,14 @@ namespace Welririx.Contract.Tests
                 client.Update("gdLineItems", keys[1].ToString(), new Dictionary<string, string> { { "gcRate", "500" } }));
             Assert.Equal(new[] { "validation gdLineItems!gcRate: A rate of this contractor and line item already covers these quantities and dates." },
                 client.Update("gdLineItems", keys[1].ToString(), new Dictionary<string, string> { { "gcMinQty", "50" } }));
-            ServiceContractRate[] rates = Rates("JOB11-BULK");
+            ServiceContractRate[] rates = Rates("BULK-RATES");
             Assert.Equal(new decimal[] { 25, 30 }, rates.Select(r => r.Rate));
             Assert.Equal(new DateTime(2030, 1, 1), rates[0].ExpireDate);
             Assert.Empty(client.Update("gdLineItems", keys[0].ToString(), new Dictionary<string, string> { { "gcExpire", "" } }));
-            Assert.Equal(NullDefault.DateTimeDefault, Rates("JOB11-BULK")[0].ExpireDate);
+            Assert.Equal(NullDefault.DateTimeDefault, Rates("BULK-RATES")[0].ExpireDate);
 
             client.Delete("gdLineItems", keys[1].ToString());
-            Assert.Single(Rates("JOB11-BULK"));
+            Assert.Single(Rates("BULK-RATES"));
             Assert.Equal(1, client.Show().Split('\n').Count(l => l.StartsWith("    ")));
             Assert.Equal("window closed: MultipleContractRates.aspx", client.Close()[0]);
             Assert.Contains("Rates¿" + keys[0] + " \"25 / HR\"", client.Show());
@@ -167,22 +167,22 @@ namespace Welririx.Contract.Tests
         [Fact]
         public void DeleteARateUnlessACostUsesIt()
         {
-            PortalClient client = RatesTab("JOB12-DEL", "JOB12-C");
-            AddRate(client, "JOB12-C", "20", "0", "100", "btnSaveClose");
-            AddRate(client, "JOB12-C", "30", "200", "300", "btnSaveClose");
-            int[] keys = Rates("JOB12-DEL").Select(r => r.RateKey).ToArray();
+            PortalClient client = RatesTab("RATEDEL-DEL", "RATEDEL-C");
+            AddRate(client, "RATEDEL-C", "20", "0", "100", "btnSaveClose");
+            AddRate(client, "RATEDEL-C", "30", "200", "300", "btnSaveClose");
+            int[] keys = Rates("RATEDEL-DEL").Select(r => r.RateKey).ToArray();
             client.Record("Welririx.WorkManagement.GroupProjectContractorCost", new Dictionary<string, string> { { "ContractRate.RateKey", keys[0].ToString() } });
 
             Assert.Equal(new[] { "message: This rate cannot be deleted while a cost uses it. [OK]" }, client.Menu("trRates", "Rates¿" + keys[0], "Delete Rates"));
             client.Answer("OK");
             Assert.Equal(new[] { "message: Delete this rate? [Yes/No]" }, client.Menu("trRates", "Rates¿" + keys[1], "Delete Rates"));
             client.Answer("Yes");
-            Assert.Equal(new[] { keys[0] }, Rates("JOB12-DEL").Select(r => r.RateKey));
+            Assert.Equal(new[] { keys[0] }, Rates("RATEDEL-DEL").Select(r => r.RateKey));
             Assert.DoesNotContain("Rates¿" + keys[1], client.Show());
 
             client.Menu("trRates", "Root", "Update Rates");
             Assert.Equal(new[] { "message: This rate cannot be deleted while a cost uses it. [OK]" }, client.Delete("gdLineItems", keys[0].ToString()));
-            Assert.Equal(new[] { keys[0] }, Rates("JOB12-DEL").Select(r => r.RateKey));
+            Assert.Equal(new[] { keys[0] }, Rates("RATEDEL-DEL").Select(r => r.RateKey));
             Assert.Contains("    " + keys[0] + " | ", client.Show());
         }
     }
